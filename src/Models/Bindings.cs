@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Input;
 
@@ -11,7 +12,7 @@ namespace ZalneRel.CSVerter.Models {
 
         public event PropertyChangedEventHandler PropertyChanged = delegate { };
 
-        protected void OnPropertyChanged(string name) {
+        protected void OnPropertyChanged([CallerMemberName] string name = null) {
             PropertyChanged(this, new PropertyChangedEventArgs(name));
         }
     }

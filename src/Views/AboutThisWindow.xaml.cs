@@ -1,5 +1,6 @@
 namespace ZalneRel.CSVerter.Views
 {
+    using System.Reflection;
     using System.Windows;
 
     using ViewModels;
@@ -11,6 +12,7 @@ namespace ZalneRel.CSVerter.Views
         public AboutThisWindow()
         {
             this.InitializeComponent();
+            this.VersionText.Text = "ver " + Assembly.GetExecutingAssembly().GetName().Version.ToString(3);
         }
 
         /// <summary>
