@@ -107,19 +107,20 @@ namespace ZalneRel.CSVerter.Models {
                         if (!string.IsNullOrEmpty(column.Regex)) {
                             // Regex runs on the raw source value and replaces it. column.Index
                             // picks which match, so with Index 1 there must be at least two
-                            // matches.
+                            // matches. The result gets a new cell, since the Value setter would
+                            // copy it into the rows selected in the list.
                             MatchCollection matches = Regex.Matches(item[i].Value, column.Regex);
                             if(matches.Count < column.Index + 1) {
                                 // Too few matches leaves a visible marker in the cell, and the row
                                 // is still imported.
-                                item[i].Value = "<Regex IndexError>";
+                                item[i] = new ReactiveViewLineItem("<Regex IndexError>", i, item);
                                 continue;
                             }
                             Match match = matches[column.Index];
                             if (!string.IsNullOrEmpty(column.Group)) {
-                                item[i].Value = match.Groups[column.Group].Value;
+                                item[i] = new ReactiveViewLineItem(match.Groups[column.Group].Value, i, item);
                             }else {
-                                item[i].Value = match.Value;
+                                item[i] = new ReactiveViewLineItem(match.Value, i, item);
                             }
                         }
                     }
@@ -133,15 +134,15 @@ namespace ZalneRel.CSVerter.Models {
                     #endregion
 
                     viewLines.Add(item);
-                    #region コンボボックスの選択肢生成
-                    // This runs once per row, so the list grows by the column count each time; the
-                    // ComboBox binds by column index, so only the first set of entries is ever
-                    // read.
-                    foreach (DisplayFormat.DiaplayColumns diaplay in displayFormat.Columns) {
-                        ComboBokItems.Add(diaplay.Choices);
-                    }
-                    #endregion
                 }
+                #region コンボボックスの選択肢生成
+                // The ComboBox binds by column index, so entry i holds display column i's choices
+                // of the current converter, replacing those of the one before.
+                ComboBokItems.Clear();
+                foreach (DisplayFormat.DiaplayColumns diaplay in displayFormat.Columns) {
+                    ComboBokItems.Add(diaplay.Choices);
+                }
+                #endregion
                 // Rows are added only after every record has been converted, so a failure leaves
                 // the existing rows unchanged.
                 foreach (ViewLine viewLine in viewLines) {

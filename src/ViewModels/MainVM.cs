@@ -16,15 +16,15 @@ namespace ZalneRel.CSVerter.ViewModels
     {
         public MainVM()
         {
+            // Set whatever the load's outcome, so that rows imported after a converter is picked
+            // in the settings dialog still show.
+            this.ListView.SetBinding(ItemsControl.ItemsSourceProperty, new Binding("ViewLineList"));
             try
             {
                 // Loads the stored default converter at startup; a missing or bad file lands in
                 // the catch below.
                 var jsondata = JsonConvert.DeserializeObject<ConvertConfig>(System.IO.File.ReadAllText(AppDomain.CurrentDomain.BaseDirectory + @"\" + AppStaticData.DefaultConverterPath, System.Text.Encoding.GetEncoding("utf-8")));
                 AppStaticData.ConvertConfig = jsondata;
-                // The binding is set only on success; after a failure the list view keeps no items
-                // source.
-                this.ListView.SetBinding(ItemsControl.ItemsSourceProperty, new Binding("ViewLineList"));
                 // Runs only once the load succeeded, so the current path never names a converter
                 // that failed to load.
                 AppStaticData.CurrentConverterPath = AppStaticData.DefaultConverterPath;
