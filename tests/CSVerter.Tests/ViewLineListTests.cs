@@ -39,6 +39,7 @@ namespace ZalneRel.CSVerter.Tests {
         }
 
         private const string Orders = "注文番号,氏名,住所,電話番号\r\n";
+        private const string OneOrder = Orders + "A001,山田太郎,〒100-0001 東京都1-1,03-1111-2222\r\n";
 
         private string Write(string name, string text) {
             var path = Path.Combine(dir, name);
@@ -81,7 +82,7 @@ namespace ZalneRel.CSVerter.Tests {
         public void ChoicesFollowTheConverterAfterClear() {
             UseShippedConverter("default.json");
             var list = new ViewLineList();
-            Assert.True(list.Import(Write("one.csv", Orders + "A001,山田太郎,〒100-0001 東京都1-1,03-1111-2222\r\n")));
+            Assert.True(list.Import(Write("one.csv", OneOrder)));
             list.Clear();
 
             UseConverter(RulesConverter);
@@ -106,7 +107,7 @@ namespace ZalneRel.CSVerter.Tests {
         public void ImportStopsAtTheFirstFailingFileAndKeepsEarlierRows() {
             UseShippedConverter("default.json");
             var list = new ViewLineList();
-            var good = Write("good.csv", Orders + "A001,山田太郎,〒100-0001 東京都1-1,03-1111-2222\r\n");
+            var good = Write("good.csv", OneOrder);
             var repeated = Write("repeated.csv", "注文番号,注文番号\r\nA002,A003\r\n");
 
             Assert.Equal(repeated, list.Import(new[] { good, repeated, good }));
@@ -117,8 +118,8 @@ namespace ZalneRel.CSVerter.Tests {
         public void ExportSkipsUncheckedRowsAndFailsOnAnUnknownSource() {
             UseShippedConverter("default.json");
             var list = new ViewLineList();
-            Assert.True(list.Import(Write("orders.csv", Orders +
-                "A001,山田太郎,〒100-0001 東京都1-1,03-1111-2222\r\nA002,佐藤花子,〒530-0001 大阪府2-2,06-3333-4444\r\n")));
+            Assert.True(list.Import(Write("orders.csv", OneOrder +
+                "A002,佐藤花子,〒530-0001 大阪府2-2,06-3333-4444\r\n")));
             list[0].ShouldExport = false;
             var output = Path.Combine(dir, "out.tsv");
 
