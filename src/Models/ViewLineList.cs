@@ -277,7 +277,7 @@ namespace ZalneRel.CSVerter.Models {
             // The selection is copied into a list on each change, so bulk edits use the rows
             // selected at that moment.
             listView.SelectionChanged += (sender, e) => {
-                SelectedItems = ((ListBox)listView).SelectedItems.Cast<ViewLine>().ToList();
+                SelectedItems = listView.SelectedItems.Cast<ViewLine>().ToList();
             }
             ;
 
