@@ -201,9 +201,8 @@ namespace ZalneRel.CSVerter.Models {
                                 // It falls back to the import source name and takes the first
                                 // display column fed by it; the caller is then told with a
                                 // compatibility notice.
-                                if (displayFormat.SourceToIndexesMap.TryGetValue(source, out List<int> indexes_s)) {
-                                    int Index = indexes_s[0];
-                                    result += line[Index].Value;
+                                if (displayFormat.SourceToIndexesMap.TryGetValue(source, out List<int> indexes)) {
+                                    result += line[indexes[0]].Value;
                                     isCompatibility = true;
                                     continue;
                                 }
