@@ -33,10 +33,10 @@ namespace ZalneRel.CSVerter.Views
             if (App.CommandLineArgs != null)
             {
                 // Import returns the name of the first file that failed, or null when all loaded.
-                var msg = this.vm.ViewLineList.Import(App.CommandLineArgs);
-                if (msg != null)
+                var errFileName = this.vm.ViewLineList.Import(App.CommandLineArgs);
+                if (errFileName != null)
                 {
-                    MessageBox.Show(this, "\"" + msg + "\"の読み込みに失敗しました。ファイルを確認してください。", "読み込みエラー", MessageBoxButton.OK, MessageBoxImage.Error);
+                    MessageBox.Show(this, "\"" + errFileName + "\"の読み込みに失敗しました。ファイルを確認してください。", "読み込みエラー", MessageBoxButton.OK, MessageBoxImage.Error);
                 }
                 else
                 {
